@@ -313,7 +313,7 @@ namespace ExportAccpac
                         iLineNumber = Convert.ToInt32(readerInvoiceLineItem["lngLineNumber"]);
 
                         DataSetFilter.tblInvoiceRow rowInvoiceItem = dsInvoices.tblInvoice.NewtblInvoiceRow();
-                        rowInvoice["RecType"] = 2;
+                        rowInvoiceItem["RecType"] = 2;
                         rowInvoiceItem["Field1"] = 2;
                         rowInvoiceItem["Field2"] = iCount;
                         if (sInvoiceType.ToUpper().Equals("SB"))
@@ -416,7 +416,7 @@ namespace ExportAccpac
                     while (readerInvoiceLineItem.Read())
                     {
                         DataSetFilter.tblInvoiceRow rowOtherCharge = dsInvoices.tblInvoice.NewtblInvoiceRow();
-                        rowInvoice["RecType"] = 2;
+                        rowOtherCharge["RecType"] = 2;
                         rowOtherCharge["Field1"] = 2;
                         rowOtherCharge["Field2"] = iCount;
                         rowOtherCharge["Field3"] = "Other Charge";
@@ -458,7 +458,7 @@ namespace ExportAccpac
                     while (readerInvoiceLineItem.Read())
                     {
                         DataSetFilter.tblInvoiceRow rowOtherExpense = dsInvoices.tblInvoice.NewtblInvoiceRow();
-                        rowInvoice["RecType"] = 2;
+                        rowOtherExpense["RecType"] = 2;
                         rowOtherExpense["Field1"] = 2;
                         rowOtherExpense["Field2"] = iCount;
                         rowOtherExpense["Field3"] = readerInvoiceLineItem["strName"].ToString();
@@ -772,7 +772,8 @@ namespace ExportAccpac
         }
 
         /// <summary>
-        /// Sets ysnExported one invoice at a time, keyed on Field4 of each flagged row. Any error
+        /// Sets ysnExported one invoice at a time, keyed on the invoice number of each flagged row: Field4
+        /// of a header row, Field1 of a manual-layout row (which has no RecType). Any error
         /// is logged and swallowed, so rows updated before the failure stay flagged and the rest do
         /// not.
         /// </summary>
@@ -787,13 +788,14 @@ namespace ExportAccpac
 
                 for (int i = 0; i < foundRows.Length; i++)
                 {
+                    string sInvoiceNumber = foundRows[i].Field<string>(foundRows[i].IsNull("RecType") ? "Field1" : "Field4");
                     // OLE DB binds "?" by position. The name given to AddWithValue is only a
                     // label.
                     dbCmdTransaction.CommandText = "UPDATE tblInvoice SET ysnExported=True WHERE strInvoiceNumber=?";
                     dbCmdTransaction.Parameters.Clear();
-                    dbCmdTransaction.Parameters.AddWithValue("@InvoiceNumber", foundRows[i].Field<string>("Field4") ?? "");
+                    dbCmdTransaction.Parameters.AddWithValue("@InvoiceNumber", sInvoiceNumber ?? "");
                     dbCmdTransaction.ExecuteNonQuery();
-                    WriteToLog(String.Format("Exported flag for Invoice {0} has been set to True", foundRows[i].Field<string>("Field4")));
+                    WriteToLog(String.Format("Exported flag for Invoice {0} has been set to True", sInvoiceNumber));
                 }
 
             }

@@ -2,7 +2,7 @@
 -- script (stubs/OleDb.cs reads it in place of Access). Only the tables and columns that the
 -- program reads; column types are named as Access names them.
 CREATE TABLE tblOptions (strLogFilePath TEXT);
-CREATE TABLE tblAccounting_Preferences (strExportFile1 TEXT, iAccountExportType LONG);
+CREATE TABLE tblAccounting_Preferences (strExportFile1 TEXT, iAccountExportType TEXT);
 CREATE TABLE tblAccounting_Accounts (AccountNumber TEXT, AccountType TEXT, Type TEXT, ID LONG);
 CREATE TABLE tblCategory (CategoryID LONG);
 CREATE TABLE tblInventory (ItemNumber TEXT, CategoryID LONG);
@@ -30,7 +30,7 @@ CREATE TABLE tblServiceTask (strInvoiceNumber TEXT, strLabourRateID TEXT, strTra
 
 -- Settings: a relative log folder and export file; 0 takes the plain account types.
 INSERT INTO tblOptions VALUES ('logs');
-INSERT INTO tblAccounting_Preferences VALUES ('accpac.txt', 0);
+INSERT INTO tblAccounting_Preferences VALUES ('accpac.txt', '0');
 
 INSERT INTO tblAccounting_Accounts VALUES ('9999-000', 'Suspense', 'S', 0);
 INSERT INTO tblAccounting_Accounts VALUES ('4100-000', 'Other Revenue', 'N', 0);
