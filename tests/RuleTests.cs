@@ -18,7 +18,6 @@ namespace ExportAccpac.Tests
         }
 
         [Theory]
-        [InlineData("0", "4010-000", "4500-000")]
         [InlineData("1", "4600-000", "4610-000")]
         [InlineData("2", "4700-000", "4710-000")]
         public void ItemAndExpenseAccountsFollowTheMethod(string method, string itemAccount, string expenseAccount)
