@@ -158,11 +158,13 @@ namespace ExportAccpac
         /// Builds three kinds of record per invoice, all sharing Field2 = iCount: type 1 is the
         /// header, type 2 covers lines, other charges and expenses, and type 3 holds the due date
         /// and total. Returns "0" on success, or "MSError" after logging the error and the last SQL
-        /// text.
+        /// text; the rows of the invoice that failed are then taken out again, so it is neither
+        /// written nor flagged.
         /// </summary>
         public static string exportAllInvoices(OleDbConnection dbConn, DataSetFilter dsInvoices)
         {
             string sSQL = "";
+            int iFirstRow = dsInvoices.tblInvoice.Rows.Count;
             try
             {
                 //Invoice Variables
@@ -216,6 +218,7 @@ namespace ExportAccpac
                         continue;
                     }
 
+                    iFirstRow = dsInvoices.tblInvoice.Rows.Count;
                     sInvoiceNumber = readerInvoices["strInvoiceNumber"].ToString();
                     sInvoiceType = readerInvoices["strType"].ToString();
                     sBillTo = readerInvoices["strBillTo"].ToString();
@@ -259,10 +262,12 @@ namespace ExportAccpac
 
                     dsInvoices.tblInvoice.AddtblInvoiceRow(rowInvoice);
 
-                    // The account type and equipment account are declared outside the loop. When a
-                    // case does not reassign them, they keep the values from an earlier invoice in
-                    // the same run. Any method other than 1 or 2 uses the starting types "R" and
-                    // "ER".
+                    // The account type and equipment account start again from "R", "ER" and no
+                    // prefix on each invoice, so an invoice without a contract or equipment takes
+                    // none from an earlier one. Any method other than 1 or 2 keeps these types.
+                    sAccountType = "R";
+                    sErrorAccountType = "ER";
+                    sSETypeAccount = "";
                     switch (iAccountMethod)
                     {
                         case 1:
@@ -507,6 +512,10 @@ namespace ExportAccpac
             catch (Exception ex)
             {
                 WriteToLog(String.Format("MS_ExportAccpac.exportAllInvoices(): {0} {1}\r\n", ex.Message, sSQL));
+                while (dsInvoices.tblInvoice.Rows.Count > iFirstRow)
+                {
+                    dsInvoices.tblInvoice.Rows.RemoveAt(iFirstRow);
+                }
                 return "MSError";
             }
         }
@@ -830,7 +839,7 @@ namespace ExportAccpac
                     case "T":
                         // "*" is the wildcard for Like here, so the description works as a prefix
                         // match on AccountType.
-                        sAccountNumber = db.getDataField2(sSQL + string.Format("Type = 'T' AND ID = '{0}' AND AccountType Like '{1}*'", sIdentifier, sDescription));
+                        sAccountNumber = db.getDataField2(sSQL + string.Format("Type = 'T' AND ID = {0} AND AccountType Like '{1}*'", sIdentifier, sDescription));
                         break;
 
                     case "LR":

@@ -18,9 +18,9 @@ namespace ExportAccpac.Tests
         }
 
         [Theory]
-        [InlineData("1", "4600-000", "4610-000")]
-        [InlineData("2", "4700-000", "4710-000")]
-        public void ItemAndExpenseAccountsFollowTheMethod(string method, string itemAccount, string expenseAccount)
+        [InlineData("1", "4600-000", "4610-000", "4020-000")]
+        [InlineData("2", "4700-000", "4710-000", "4700-000")]
+        public void ItemAndExpenseAccountsFollowTheMethod(string method, string itemAccount, string expenseAccount, string noEquipmentAccount)
         {
             using (RunFolder run = new RunFolder())
             {
@@ -29,6 +29,8 @@ namespace ExportAccpac.Tests
 
                 Assert.Equal(itemAccount, Row(run, "1", "DRUM-01")[4]);
                 Assert.Equal(expenseAccount, Row(run, "1", "Freight")[4]);
+                // INV1004 has no contract or equipment, so it takes no prefix from INV1001.
+                Assert.Equal(noEquipmentAccount, Row(run, "4", "TONER-01")[4]);
             }
         }
 
@@ -100,6 +102,22 @@ namespace ExportAccpac.Tests
 
                 Assert.Contains(run.Log(), entry => entry.StartsWith("MS_ExportAccpac.createOutputFile_Invoice"));
                 Assert.Equal(1, ExportedCount(run));
+            }
+        }
+
+        [Fact]
+        public void InvoiceThatFailsPartWayIsNeitherWrittenNorFlagged()
+        {
+            using (RunFolder run = new RunFolder())
+            {
+                run.Sql("UPDATE tblInvoiceLineItemTaxDetail SET dblTax = NULL WHERE lngLineNumber = @p0", 6);
+                run.Run();
+
+                Assert.Contains(run.Log(), entry => entry.StartsWith("MS_ExportAccpac.exportAllInvoices()"));
+                Assert.Equal(new[] { "INV1001", "INV1002" }, run.Records("1").Select(line => line.Split(',')[3]));
+                Assert.Equal(2, run.Records("3").Length);
+                Assert.False(run.Exported("INV1003"));
+                Assert.Equal(3, ExportedCount(run));
             }
         }
 
