@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Text;
-using System.Windows.Forms;
 
 namespace ExportAccpac
 {
