@@ -23,12 +23,11 @@ namespace ExportAccpac
         {
             try
             {
-                OleDbConnection dbConn = null;
                 string strRetVal = "";
                 string sInvoiceNumber = "";
 
                 db.getUserConnectionString();
-                dbConn = new OleDbConnection(db.ConnectionString);
+                OleDbConnection dbConn = new OleDbConnection(db.ConnectionString);
                 dbConn.Open();
 
                 getPaths();
@@ -45,7 +44,7 @@ namespace ExportAccpac
                     using (FileStream fs = new FileStream(sInstallDir + "\\AccpacFilter.index", FileMode.Open))
                     {
                         dsInvoices.ReadXml(fs);
-                    };
+                    }
 
                     // The file is deleted before any invoice is processed, so each request is
                     // consumed even if some invoices in it then fail.
@@ -53,7 +52,7 @@ namespace ExportAccpac
 
                     for (int i = 0; i < dsInvoices.tblFilter.Count; i++)
                     {
-                        sInvoiceNumber = dsInvoices.tblFilter[i].P2.ToString();
+                        sInvoiceNumber = dsInvoices.tblFilter[i].P2;
 
                         WriteToLog(string.Format("Processing Invoice: {0}", sInvoiceNumber));
                         // Rows are added to tblInvoice in the manual layout, with ysnNewInvoice
@@ -224,7 +223,7 @@ namespace ExportAccpac
                     sShipTo = readerInvoices["strShipTo"].ToString();
                     // The invoice date is written as yyyyMMdd text. Field10 and the trailer carry
                     // the due date as a DateTime value instead.
-                    sInvoiceDate = string.Format("{0:yyyyMMdd}", readerInvoices["dtmDate"]); ;
+                    sInvoiceDate = string.Format("{0:yyyyMMdd}", readerInvoices["dtmDate"]);
                     sCustomerPO = readerInvoices["strCustomerPO"].ToString();
                     sPaymentTerms = readerInvoices["strPaymentTerms"].ToString();
                     sSalesman = readerInvoices["strSalesman"].ToString();
@@ -394,7 +393,7 @@ namespace ExportAccpac
                         int iFieldCounter = 8;
                         while (readerInvoiceLineItemTaxDetail.Read())
                         {
-                            rowInvoiceItem[string.Format("Field{0}", iFieldCounter++)] = (Convert.ToDouble(readerInvoiceLineItem["dblQS"]) * Convert.ToDouble(readerInvoiceLineItem["dblPrice"]));
+                            rowInvoiceItem[string.Format("Field{0}", iFieldCounter++)] = Convert.ToDouble(readerInvoiceLineItem["dblQS"]) * Convert.ToDouble(readerInvoiceLineItem["dblPrice"]);
 
                             // The tax account must have Type 'T' and an AccountType starting with
                             // "Tax Collected:". If there is no match, the field gets whatever
@@ -553,7 +552,7 @@ namespace ExportAccpac
                 dbCmdTemp.CommandText = sSQL;
                 // A null invoice number is sent as empty text, so the query matches nothing and no
                 // rows are added.
-                dbCmdTemp.Parameters.AddWithValue("@InvoiceNumber", (object)sInvoiceNumber ?? "");
+                dbCmdTemp.Parameters.AddWithValue("@InvoiceNumber", sInvoiceNumber ?? "");
                 OleDbDataReader readerTemp = dbCmdTemp.ExecuteReader();
                 while (readerTemp.Read())
                 {
@@ -791,8 +790,6 @@ namespace ExportAccpac
             {
                 OleDbCommand dbCmdTransaction = new OleDbCommand();
                 dbCmdTransaction.Connection = dbConn;
-
-                DataSetFilter.tblInvoiceDataTable tblInvoices = dsInvoices.tblInvoice;
 
                 for (int i = 0; i < foundRows.Length; i++)
                 {
