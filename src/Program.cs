@@ -16,7 +16,7 @@ namespace ExportAccpac
         public static string sLogFileName = string.Format("MSExportAccpac_{0}.txt", DateTime.Now.ToString("yyMMddHHmmss"));
         public static string sInstallDir { get; set; }
         public static string sLogPath { get; set; }
-        public static string sOutputFileDir { get; set; }
+        public static string sOutputFilePath { get; set; }
         public static int iAccountMethod { get; set; }
 
         static void Main(string[] args)
@@ -137,9 +137,9 @@ namespace ExportAccpac
 
             try
             {
-                // sOutputFileDir is the full file path built in getPaths. Any existing file at
+                // sOutputFilePath is the full file path built in getPaths. Any existing file at
                 // that path is overwritten.
-                File.WriteAllText(sOutputFileDir, sdr.ToString());
+                File.WriteAllText(sOutputFilePath, sdr.ToString());
             }
             catch (Exception ex)
             {
@@ -528,7 +528,7 @@ namespace ExportAccpac
             string sSQL = "";
             try
             {
-                string sInvoiceNumber1 = "";
+                string sRowInvoiceNumber = "";
                 string sInvoiceType = "";
                 string sBillTo = "";
                 string sShipTo = "";
@@ -556,10 +556,10 @@ namespace ExportAccpac
                 OleDbDataReader readerTemp = dbCmdTemp.ExecuteReader();
                 while (readerTemp.Read())
                 {
-                    // sInvoiceNumber1 starts empty, so the first row counts as a new invoice. Rows
+                    // sRowInvoiceNumber starts empty, so the first row counts as a new invoice. Rows
                     // after it with the same number do not, and only the first row gets flagged
                     // later.
-                    if (sInvoiceNumber1 != readerTemp["strInvoiceNumber"].ToString())
+                    if (sRowInvoiceNumber != readerTemp["strInvoiceNumber"].ToString())
                     {
                         invoiceNumberDifferent = true;
                     }
@@ -567,7 +567,7 @@ namespace ExportAccpac
                     {
                         invoiceNumberDifferent = false;
                     }
-                    sInvoiceNumber1 = readerTemp["strInvoiceNumber"].ToString();
+                    sRowInvoiceNumber = readerTemp["strInvoiceNumber"].ToString();
                     sInvoiceType = readerTemp["strType"].ToString();
                     sBillTo = readerTemp["strBillTo"].ToString();
                     sShipTo = readerTemp["strShipTo"].ToString();
@@ -587,7 +587,7 @@ namespace ExportAccpac
                     sSalesOrderNumber = readerTemp["strSalesOrderNumber"].ToString();
 
                     DataSetFilter.tblInvoiceRow row = dsInvoices.tblInvoice.NewtblInvoiceRow();
-                    row["Field1"] = sInvoiceNumber1;
+                    row["Field1"] = sRowInvoiceNumber;
                     row["Field2"] = sInvoiceType;
                     row["Field3"] = sBillTo;
                     row["Field4"] = sCustomerName;
@@ -653,7 +653,7 @@ namespace ExportAccpac
                     // lower-case "sb" gets no service task number.
                     if (sInvoiceType == "SB")
                     {
-                        row["Field32"] = db.getDataField2(string.Format("SELECT tblServiceTask.strServiceTaskNumber FROM tblServiceTask WHERE (((tblServiceTask.strInvoiceNumber)='{0}'))", EscapeSql(sInvoiceNumber1)));
+                        row["Field32"] = db.getDataField2(string.Format("SELECT tblServiceTask.strServiceTaskNumber FROM tblServiceTask WHERE (((tblServiceTask.strInvoiceNumber)='{0}'))", EscapeSql(sRowInvoiceNumber)));
                     }
                     row["ysnNewInvoice"] = invoiceNumberDifferent;
 
@@ -731,7 +731,7 @@ namespace ExportAccpac
                 iIndex = sOutputFile.IndexOf(".txt");
                 // The run time is inserted before the extension, so "c:\exp\out.txt" becomes
                 // "c:\exp\out_<yyyyMMddHHmmss>.txt". Each run writes a new file.
-                sOutputFileDir = string.Format("{0}_{1}.txt", sOutputFile.Substring(0, iIndex), sCurrentDate);
+                sOutputFilePath = string.Format("{0}_{1}.txt", sOutputFile.Substring(0, iIndex), sCurrentDate);
                 // 1 selects contract-based accounts and 2 selects equipment-model accounts. A
                 // non-numeric setting throws here.
                 iAccountMethod = Convert.ToInt32(db.getDataField2("SELECT iAccountExportType FROM tblAccounting_Preferences"));
@@ -751,7 +751,7 @@ namespace ExportAccpac
         {
             try
             {
-                String logFileDirectory = "";
+                String logFilePath = "";
 
                 try
                 {
@@ -759,14 +759,14 @@ namespace ExportAccpac
                     {
                         Directory.CreateDirectory(sLogPath);
                     }
-                    logFileDirectory = String.Format("{0}\\{1}", sLogPath, sLogFileName);
+                    logFilePath = String.Format("{0}\\{1}", sLogPath, sLogFileName);
                 }
                 catch
                 {
-                    logFileDirectory = String.Format("{0}\\{1}", sLogPath, sLogFileName);
+                    logFilePath = String.Format("{0}\\{1}", sLogPath, sLogFileName);
                 }
 
-                TextWriter tw = new StreamWriter(logFileDirectory, true);
+                TextWriter tw = new StreamWriter(logFilePath, true);
                 // WriteLine adds its own line break after the "\r\n" already in the text, so
                 // entries are separated by a blank line.
                 tw.WriteLine(String.Format("{0} - {1}\r\n", DateTime.Now.ToLongTimeString(), errorMsg));
